@@ -5,11 +5,8 @@ using System.Xml.Serialization;
 using System.Reflection;
 
 using SyteVia.Common.Client;
-using SyteVia.Common.Extensions;
-using SyteVia.Common.Resources;
 using SyteVia.Common.Serialization;
 using SyteVia.Common.Types;
-using SyteVia.Common.Types.Entities;
 
 namespace SyteVia.API.Configuration
 {

@@ -1,0 +1,9 @@
+namespace SyteVia.Common.Types
+{
+    /// <summary>
+    /// Options for CopyFrom; none are defined yet.
+    /// </summary>
+    public class CloneParameters
+    {
+    }
+}
