@@ -10,11 +10,9 @@ namespace SyteVia.Stubs.MiscService
         public static void Main(string[] args)
         {
             string dataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "applications.txt");
-            using (MiscService.Open(args[0], dataFile))
-            {
-                Console.WriteLine("MiscService stand-in listening at " + args[0]);
-                Thread.Sleep(Timeout.Infinite);
-            }
+            MiscService.Open(args[0], dataFile);
+            Console.WriteLine("MiscService stand-in listening at " + args[0]);
+            Thread.Sleep(Timeout.Infinite);
         }
     }
 }
