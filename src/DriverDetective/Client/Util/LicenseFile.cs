@@ -38,10 +38,15 @@ namespace SyteVia.DriverDetective.Client.Util
 
         protected override void ReadXmlItem(XmlReaderHelper helper)
         {
-            if (helper.LocalName == "registrationKey")
-                _registrationKey = new Guid(helper.ReadElementAsString());
-            else
+            if (helper.LocalName != "registrationKey")
+            {
                 base.ReadXmlItem(helper);
+                return;
+            }
+            // An empty element holds no key: RegistrationKey stays Guid.Empty.
+            string registrationKey = helper.ReadElementAsString();
+            if (registrationKey.Length != 0)
+                _registrationKey = new Guid(registrationKey);
         }
     }
 }
