@@ -330,12 +330,14 @@ namespace SyteVia.API.Utility
                     // name needs the ".exe" suffix, which AddExeExtension supplies.
                     string path = Path.Combine("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths",
                         AddExeExtension(application.ProcessName));
-                    // The key is opened read-only and not disposed here. A missing key gives null
-                    // and the application is skipped. Errors such as access denied are swallowed
+                    // The key is opened read-only and disposed after the read. A missing key gives
+                    // null and the application is skipped. Errors such as access denied are swallowed
                     // for each application.
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(path, false);
-                    if (key != null && !string.IsNullOrEmpty(SafeValue.String(key.GetValue(""))))
-                        installedApplications.Add(application);
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(path, false))
+                    {
+                        if (key != null && !string.IsNullOrEmpty(SafeValue.String(key.GetValue(""))))
+                            installedApplications.Add(application);
+                    }
                 }
                 catch
                 {
@@ -370,26 +372,28 @@ namespace SyteVia.API.Utility
                 {
                     string path = Path.Combine("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths",
                         AddExeExtension(application.ProcessName));
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(path, false);
-                    if (key != null)
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(path, false))
                     {
-                        string applicationPath = SafeValue.String(key.GetValue(""));
-                        if (!string.IsNullOrEmpty(applicationPath))
+                        if (key != null)
                         {
-                            FileInfo applicationData = new FileInfo(applicationPath);
-
-                            if (applicationData.Exists)
+                            string applicationPath = SafeValue.String(key.GetValue(""));
+                            if (!string.IsNullOrEmpty(applicationPath))
                             {
-                                // config.dat is looked for next to the executable named in the
-                                // registry. An application with no readable config is skipped
-                                // without error.
-                                string ddConfigPath = Path.Combine(applicationData.Directory.FullName, "config.dat");
+                                FileInfo applicationData = new FileInfo(applicationPath);
 
-                                if (File.Exists(ddConfigPath))
+                                if (applicationData.Exists)
                                 {
-                                    DDConfig ddConfig = DDConfig.FromXML(ddConfigPath);
-                                    if (ddConfig != null)
-                                        ddConfigs.Add(ddConfig);
+                                    // config.dat is looked for next to the executable named in the
+                                    // registry. An application with no readable config is skipped
+                                    // without error.
+                                    string ddConfigPath = Path.Combine(applicationData.Directory.FullName, "config.dat");
+
+                                    if (File.Exists(ddConfigPath))
+                                    {
+                                        DDConfig ddConfig = DDConfig.FromXML(ddConfigPath);
+                                        if (ddConfig != null)
+                                            ddConfigs.Add(ddConfig);
+                                    }
                                 }
                             }
                         }
