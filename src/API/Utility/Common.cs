@@ -58,8 +58,8 @@ namespace SyteVia.API.Utility
                     using (miscServiceClient = new MiscServiceClientRetry())
                     {
                         // Attached before any call, so failed calls are retried quietly through
-                        // DataCommunicationBase_Retry and do not prompt the user.
-                        miscServiceClient.Retry += new RetryEventHandler(DataCommunicationBase_Retry);
+                        // MiscServiceClient_Retry and do not prompt the user.
+                        miscServiceClient.Retry += new RetryEventHandler(MiscServiceClient_Retry);
 
                         foreach (LicenseFile licenseFile in licenseFiles)
                         {
@@ -214,7 +214,7 @@ namespace SyteVia.API.Utility
 
                 using (miscServiceClient = new MiscServiceClientRetry())
                 {
-                    miscServiceClient.Retry += new RetryEventHandler(DataCommunicationBase_Retry);
+                    miscServiceClient.Retry += new RetryEventHandler(MiscServiceClient_Retry);
 
                     foreach (LicenseFile licenseFile in licenseFiles)
                     {
@@ -282,7 +282,7 @@ namespace SyteVia.API.Utility
 
             using (miscServiceClient = new MiscServiceClientRetry())
             {
-                miscServiceClient.Retry += new RetryEventHandler(DataCommunicationBase_Retry);
+                miscServiceClient.Retry += new RetryEventHandler(MiscServiceClient_Retry);
 
                 // Assigns and returns in one step, so whatever the service returns, including
                 // null, becomes the cache value.
@@ -291,11 +291,11 @@ namespace SyteVia.API.Utility
         }
 
         /// <summary>
-        /// Handles the Retry event of the DataCommunicationBase control.
+        /// Handles the Retry event of the MiscService client.
         /// </summary>
         /// <param name="sender">The source of the event</param>
         /// <param name="e">The <see cref="RetryEventArgs"/> instance containing the event data.</param>
-        private static void DataCommunicationBase_Retry(object sender, RetryEventArgs e)
+        private static void MiscServiceClient_Retry(object sender, RetryEventArgs e)
         {
             //Don't show the remote site error message.
             e.SilentRetry = true;
