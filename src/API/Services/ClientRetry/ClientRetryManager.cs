@@ -1,5 +1,4 @@
 using SyteVia.API.Common.Communication;
-using SyteVia.API.Services;
 using SyteVia.Common;
 using SyteVia.Common.Communication;
 using System;
@@ -82,11 +81,9 @@ namespace SyteVia.API.Services.ClientRetry
                 {
                     // Raise the caller's delay to this manager's minimum; a longer delay in rargs
                     // is kept. With a minimum of 5 s and a request of 2 s, the retry waits 5 s.
-                    switch (this.RetryDelayTimeSpan > rargs.RetryDelayTimeSpan)
+                    if (this.RetryDelayTimeSpan > rargs.RetryDelayTimeSpan)
                     {
-                        case true:
-                            rargs.RetryDelayTimeSpan = this.RetryDelayTimeSpan;
-                            break;
+                        rargs.RetryDelayTimeSpan = this.RetryDelayTimeSpan;
                     }
 
                     // Counts are kept per RetryFunction type, so all calls sharing a function type
