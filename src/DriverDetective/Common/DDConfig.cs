@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Threading;
 using System.Reflection;
 using System.Globalization;
-using SyteVia.DriverDetective.Common;
 
 namespace SyteVia.DriverDetective.Common
 {
@@ -208,23 +207,23 @@ namespace SyteVia.DriverDetective.Common
         /// True whenever a resellerID element is present, whatever its number, including 0.
         /// </summary>
         [XmlIgnore]
-        public bool IsReseller { get { return ResellerID.HasValue == false ? false : true; } }
+        public bool IsReseller { get { return ResellerID.HasValue; } }
         /// <summary>
         /// True whenever a whiteLabelID element is present, regardless of its value.
         /// </summary>
         [XmlIgnore]
-        public bool IsWhiteLabel { get { return WhiteLabelID.HasValue == false ? false : true; } }
+        public bool IsWhiteLabel { get { return WhiteLabelID.HasValue; } }
         /// <summary>
         /// True for any non-null id, even an empty one. Only an omitted affiliateID element leaves
         /// it false.
         /// </summary>
         [XmlIgnore]
-        public bool IsAffiliate { get { return AffiliateID == null ? false : true; } }
+        public bool IsAffiliate { get { return AffiliateID != null; } }
         [XmlElement("hasSurvey")]
         public bool HasSurvey { get; set; }
-        private bool _hasMarketing;
+        private bool _hasResultsMarketing;
         [XmlElement("hasResultsMarketing")]
-        public bool HasResultsMarketing { get { return _hasMarketing; } set { _hasMarketing = value; } }
+        public bool HasResultsMarketing { get { return _hasResultsMarketing; } set { _hasResultsMarketing = value; } }
         [XmlElement("hasResultCloudLink")]
         public bool HasResultCloudLink { get { return _hasResultCloudLink; } set { _hasResultCloudLink = value; } }
         [XmlElement("hasNorton")]
